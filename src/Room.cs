@@ -222,8 +222,8 @@ public class Room : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Follows edges head to tail. The starting edge is marked walked, so reaching its p1 again
-	/// normally ends the trace.
+	/// Follows edges head to tail, marking each walked, so that no edge is followed twice and reaching
+	/// the starting edge's p1 again ends the trace.
 	/// </summary>
 	protected List<Vector3> traceWall(List<Vector3> route)
 	{
@@ -231,7 +231,7 @@ public class Room : MonoBehaviour
 		Cell.Edge connectedEdge = findConnectedEdge(p2);
 
 		if (connectedEdge != null){
-
+			connectedEdge.walked = true;
 			route.Add(connectedEdge.p2);
 			route = traceWall(route);
 		}
