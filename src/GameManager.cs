@@ -26,7 +26,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public float roomSpacing = 0.5f;
 	/// <summary>
-	/// Per second. A player of radius 0.5 is crushed near a scale of 0.2, well before minScale.
+	/// Per second. A player of radius 0.5 is crushed within seconds, before minScale destroys the room.
 	/// </summary>
 	public float scaleChange = 0.2f;
 	public float minScale = 0.1f;

@@ -343,8 +343,7 @@ namespace UnityEngine
 					behaviour.started = true;
 					behaviour.send("Start");
 				}
-				if (alive(behaviour))
-					behaviour.send("Update");
+				behaviour.send("Update");
 			}
 
 			foreach (var (behaviour, coroutine) in running)
