@@ -227,7 +227,7 @@ public class Room : MonoBehaviour
 	/// </summary>
 	protected List<Vector3> traceWall(List<Vector3> route)
 	{
-		Vector2 p2 = (Vector2)route[route.Count - 1];
+		Vector2 p2 = route[route.Count - 1];
 		Cell.Edge connectedEdge = findConnectedEdge(p2);
 
 		if (connectedEdge != null){
@@ -305,7 +305,7 @@ public class Room : MonoBehaviour
 					// It has no west neighbour, so at least its LEFT edge exists and the start
 					// chain below always finds an edge.
 					if (!exitCoords.HasValue) 
-						exitCoords = new Vector2((float)x, (float)y);
+						exitCoords = new Vector2(x, y);
 
 					if (!cells[x, y].adjacent[0])
 						addEdge(x, y, centerTranslateX, centerTranslateY, Face.TOP);
@@ -376,8 +376,7 @@ public class Room : MonoBehaviour
 			Vector2[] edgePositions = new Vector2[walls.positionCount];
 			for (int i = 0; i < walls.positionCount; i++)
 			{
-				Vector2 pos = (Vector2)walls.GetPosition(i);
-				edgePositions[i] = new Vector2(pos.x, pos.y);
+				edgePositions[i] = walls.GetPosition(i);
 			}
 			edgeCollider.points = edgePositions;
 
