@@ -113,8 +113,8 @@ public class Room : MonoBehaviour
 		{
 			if (cells[x, y + 1] != null)
 			{
-				cells[x, y].adjacent[0] = true;
-				cells[x, y + 1].adjacent[2] = true;
+				cells[x, y].adjacent[(int)Face.TOP] = true;
+				cells[x, y + 1].adjacent[(int)Face.BOTTOM] = true;
 			}
 		}
 
@@ -123,8 +123,8 @@ public class Room : MonoBehaviour
 		{
 			if (cells[x + 1, y] != null)
 			{
-				cells[x, y].adjacent[1] = true;
-				cells[x + 1, y].adjacent[3] = true;
+				cells[x, y].adjacent[(int)Face.RIGHT] = true;
+				cells[x + 1, y].adjacent[(int)Face.LEFT] = true;
 			}
 		}
 
@@ -133,8 +133,8 @@ public class Room : MonoBehaviour
 		{
 			if (cells[x, y - 1] != null)
 			{
-				cells[x, y].adjacent[2] = true;
-				cells[x, y - 1].adjacent[0] = true;
+				cells[x, y].adjacent[(int)Face.BOTTOM] = true;
+				cells[x, y - 1].adjacent[(int)Face.TOP] = true;
 			}
 		}
 
@@ -143,8 +143,8 @@ public class Room : MonoBehaviour
 		{
 			if (cells[x - 1, y] != null)
 			{
-				cells[x, y].adjacent[3] = true;
-				cells[x - 1, y].adjacent[1] = true;
+				cells[x, y].adjacent[(int)Face.LEFT] = true;
+				cells[x - 1, y].adjacent[(int)Face.RIGHT] = true;
 			}
 		}
 
@@ -196,24 +196,24 @@ public class Room : MonoBehaviour
 				if (cells[x, y] == null)
 					continue;
 				
-				if (cells[x, y].edges[0] != null && cells[x, y].edges[0].p1 == lastP2 && !cells[x, y].edges[0].walked)
+				if (cells[x, y].edges[(int)Face.TOP] != null && cells[x, y].edges[(int)Face.TOP].p1 == lastP2 && !cells[x, y].edges[(int)Face.TOP].walked)
 				{
-					connectedEdge = cells[x, y].edges[0];
+					connectedEdge = cells[x, y].edges[(int)Face.TOP];
 					return connectedEdge;
 				}
-				else if (cells[x, y].edges[1] != null && cells[x, y].edges[1].p1 == lastP2 && !cells[x, y].edges[1].walked)
+				else if (cells[x, y].edges[(int)Face.RIGHT] != null && cells[x, y].edges[(int)Face.RIGHT].p1 == lastP2 && !cells[x, y].edges[(int)Face.RIGHT].walked)
 				{
-					connectedEdge = cells[x, y].edges[1];
+					connectedEdge = cells[x, y].edges[(int)Face.RIGHT];
 					return connectedEdge;
 				}
-				else if (cells[x, y].edges[2] != null && cells[x, y].edges[2].p1 == lastP2 && !cells[x, y].edges[2].walked)
+				else if (cells[x, y].edges[(int)Face.BOTTOM] != null && cells[x, y].edges[(int)Face.BOTTOM].p1 == lastP2 && !cells[x, y].edges[(int)Face.BOTTOM].walked)
 				{
-					connectedEdge = cells[x, y].edges[2];
+					connectedEdge = cells[x, y].edges[(int)Face.BOTTOM];
 					return connectedEdge;
 				}
-				else if (cells[x, y].edges[3] != null && cells[x, y].edges[3].p1 == lastP2 && !cells[x, y].edges[3].walked)
+				else if (cells[x, y].edges[(int)Face.LEFT] != null && cells[x, y].edges[(int)Face.LEFT].p1 == lastP2 && !cells[x, y].edges[(int)Face.LEFT].walked)
 				{
-					connectedEdge = cells[x, y].edges[3];
+					connectedEdge = cells[x, y].edges[(int)Face.LEFT];
 					return connectedEdge;
 				}
 			}
@@ -307,16 +307,16 @@ public class Room : MonoBehaviour
 					if (!exitCoords.HasValue) 
 						exitCoords = new Vector2(x, y);
 
-					if (!cells[x, y].adjacent[0])
+					if (!cells[x, y].adjacent[(int)Face.TOP])
 						addEdge(x, y, centerTranslateX, centerTranslateY, Face.TOP);
 
-					if (!cells[x, y].adjacent[1])
+					if (!cells[x, y].adjacent[(int)Face.RIGHT])
 						addEdge(x, y, centerTranslateX, centerTranslateY, Face.RIGHT);
 
-					if (!cells[x, y].adjacent[2])
+					if (!cells[x, y].adjacent[(int)Face.BOTTOM])
 						addEdge(x, y, centerTranslateX, centerTranslateY, Face.BOTTOM);
 
-					if (!cells[x, y].adjacent[3])
+					if (!cells[x, y].adjacent[(int)Face.LEFT])
 						addEdge(x, y, centerTranslateX, centerTranslateY, Face.LEFT);
 				}
 			}
@@ -328,32 +328,32 @@ public class Room : MonoBehaviour
 		int exitY = (int)exitCoords.Value.y;
 
 		// Add start walking position for wall tracing
-		if (cells[exitX, exitY].edges[0] != null)
+		if (cells[exitX, exitY].edges[(int)Face.TOP] != null)
 		{
-			route.Add(new Vector2(cells[exitX, exitY].edges[0].p1.x, cells[exitX, exitY].edges[0].p1.y));
-			route.Add(new Vector2(cells[exitX, exitY].edges[0].p2.x, cells[exitX, exitY].edges[0].p2.y));
-			cells[exitX, exitY].edges[0].walked = true;
+			route.Add(cells[exitX, exitY].edges[(int)Face.TOP].p1);
+			route.Add(cells[exitX, exitY].edges[(int)Face.TOP].p2);
+			cells[exitX, exitY].edges[(int)Face.TOP].walked = true;
 
 		}
-		else if (cells[exitX, exitY].edges[1] != null)
+		else if (cells[exitX, exitY].edges[(int)Face.RIGHT] != null)
 		{
-			route.Add(new Vector2(cells[exitX, exitY].edges[1].p1.x, cells[exitX, exitY].edges[1].p1.y));
-			route.Add(new Vector2(cells[exitX, exitY].edges[1].p2.x, cells[exitX, exitY].edges[1].p2.y));
-			cells[exitX, exitY].edges[1].walked = true;
+			route.Add(cells[exitX, exitY].edges[(int)Face.RIGHT].p1);
+			route.Add(cells[exitX, exitY].edges[(int)Face.RIGHT].p2);
+			cells[exitX, exitY].edges[(int)Face.RIGHT].walked = true;
 
 		}
-		else if (cells[exitX, exitY].edges[2] != null)
+		else if (cells[exitX, exitY].edges[(int)Face.BOTTOM] != null)
 		{
-			route.Add(new Vector2(cells[exitX, exitY].edges[2].p1.x, cells[exitX, exitY].edges[2].p1.y));
-			route.Add(new Vector2(cells[exitX, exitY].edges[2].p2.x, cells[exitX, exitY].edges[2].p2.y));
-			cells[exitX, exitY].edges[2].walked = true;
+			route.Add(cells[exitX, exitY].edges[(int)Face.BOTTOM].p1);
+			route.Add(cells[exitX, exitY].edges[(int)Face.BOTTOM].p2);
+			cells[exitX, exitY].edges[(int)Face.BOTTOM].walked = true;
 
 		}
-		else if (cells[exitX, exitY].edges[3] != null)
+		else if (cells[exitX, exitY].edges[(int)Face.LEFT] != null)
 		{
-			route.Add(new Vector2(cells[exitX, exitY].edges[3].p1.x, cells[exitX, exitY].edges[3].p1.y));
-			route.Add(new Vector2(cells[exitX, exitY].edges[3].p2.x, cells[exitX, exitY].edges[3].p2.y));
-			cells[exitX, exitY].edges[3].walked = true;
+			route.Add(cells[exitX, exitY].edges[(int)Face.LEFT].p1);
+			route.Add(cells[exitX, exitY].edges[(int)Face.LEFT].p2);
+			cells[exitX, exitY].edges[(int)Face.LEFT].walked = true;
 		}
 
 		route = traceWall(route);
